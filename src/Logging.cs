@@ -51,8 +51,8 @@ namespace Box.GlobalLibrary
 
             StackTrace stackTrace = new StackTrace(true);
 
-            // This returns an empty string when the stack is shallower than the requested level.
-            if (stackTrace.FrameCount < level)
+            // This returns an empty string when the stack has no frame at the requested level.
+            if (stackTrace.FrameCount <= level)
                 return retString;
 
             StackFrame stackFrame = stackTrace.GetFrame(level);

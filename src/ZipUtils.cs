@@ -17,6 +17,7 @@ namespace Box.GlobalLibrary
             // Finish writes the zip directory, so the file is a valid archive with no entries.
             ZipOutputStream outStream = new ZipOutputStream(File.Create(path));
             outStream.Finish();
+            outStream.Close();
             return new FileInfo(path);
         }
         /// <summary>

@@ -59,6 +59,15 @@ namespace Box.GlobalLibrary.Example
             string message;
             bool zipped = ZippingProcess.processLogToZipFile("Logs", out message);
             Console.WriteLine("Zipped today's logs: {0}: {1}", zipped, message);
+
+            bool autoDetect;
+            string autoConfigUrl, proxySetting, proxyBypass, proxy;
+            int errorCode;
+            bool read = WinINETProxyInfo.GetProxyConfig(out autoDetect, out autoConfigUrl, out proxySetting, out proxyBypass, out errorCode);
+            Console.WriteLine("Proxy settings read: {0}, auto-detect {1}, script '{2}', proxy '{3}', bypass '{4}', error {5}",
+                read, autoDetect, autoConfigUrl, proxySetting, proxyBypass, errorCode);
+            bool resolved = WinINETProxyInfo.GetDynamicProxy(autoDetect, autoConfigUrl, url, out proxy, out errorCode);
+            Console.WriteLine("Proxy for {0}: {1}, '{2}', error {3}", url, resolved, proxy, errorCode);
             return 0;
         }
     }

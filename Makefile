@@ -2,7 +2,6 @@
 # MONO_IOMAP lets the library's backslash paths work; LD_LIBRARY_PATH lets Mono find the stand-in.
 export MONO_IOMAP = all
 export LD_LIBRARY_PATH := $(CURDIR)/stubs:$(LD_LIBRARY_PATH)
-RUNNER = $(shell dotnet msbuild tests/Tests.csproj -getProperty:NuGetPackageRoot)xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 
 .PHONY: test example
 
@@ -12,8 +11,9 @@ stubs/libwinhttp.so: stubs/winhttp.c
 # The tests keep the documents folder (HOME) and the registry in a new temporary folder.
 test: stubs/libwinhttp.so
 	dotnet build tests/Tests.csproj
-	scratch=$$(mktemp -d) && HOME=$$scratch MONO_REGISTRY_PATH=$$scratch/registry \
-	  mono --debug $(RUNNER) tests/bin/Debug/net48/Tests.dll
+	packages=$$(dotnet msbuild tests/Tests.csproj -getProperty:NuGetPackageRoot) && scratch=$$(mktemp -d) && \
+	  HOME=$$scratch MONO_REGISTRY_PATH=$$scratch/registry \
+	  mono --debug $${packages}xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Debug/net48/Tests.dll
 
 example: stubs/libwinhttp.so
 	dotnet build example/Example.csproj

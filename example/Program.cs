@@ -21,6 +21,12 @@ namespace Box.GlobalLibrary.Example
             }
             string url = args[0];
             List<string> files = args.Skip(1).ToList();
+            var lists = new Dictionary<string, List<string>>
+            {
+                { "Word", Extensions.WordSupportedFormats }, { "Excel", Extensions.ExcelSupportedFormats },
+                { "PowerPoint", Extensions.PowerpointSupportedFormats }, { "Visio", Extensions.VisioSupportedFormats },
+                { "Project", Extensions.ProjectSupportedFormats }
+            };
 
             foreach (string file in files)
             {
@@ -28,12 +34,6 @@ namespace Box.GlobalLibrary.Example
                 ServerExplorerNode node = new ServerExplorerNode(Path.GetFileName(file), "Default");
                 node.DataContext = file;
                 Extensions.SetImageForExtension(ext, node);
-                var lists = new Dictionary<string, List<string>>
-                {
-                    { "Word", Extensions.WordSupportedFormats }, { "Excel", Extensions.ExcelSupportedFormats },
-                    { "PowerPoint", Extensions.PowerpointSupportedFormats }, { "Visio", Extensions.VisioSupportedFormats },
-                    { "Project", Extensions.ProjectSupportedFormats }
-                };
                 string apps = string.Join(", ", lists.Where(l => l.Value.Contains(ext)).Select(l => l.Key));
                 Console.WriteLine("{0}: icon {1}, node keys {2}/{3}, opens in: {4}", file, Extensions.GetImageForExtension(ext),
                     node.ImageKey, node.SelectedImageKey, apps == "" ? "none" : apps);

@@ -228,7 +228,6 @@ BOOL WinHttpGetProxyForUrl(void *session, const WCHAR *url, WINHTTP_AUTOPROXY_OP
     }
 
     if (!error) {
-        info->lpszProxy = NULL;
         info->lpszProxyBypass = NULL;
         found = proxies(answer);
         info->dwAccessType = found ? WINHTTP_ACCESS_TYPE_NAMED_PROXY : WINHTTP_ACCESS_TYPE_NO_PROXY;

@@ -76,9 +76,9 @@ namespace Box.GlobalLibrary
                     configZipFileName = zipFileName;
                 else
                     zipFileName = configZipFileName;
-                // Month, day and year are appended unpadded; month 3 and day 7 give "_37" followed
-                // by the year.
-                zipFileName = zipFileName + "_" + DateTime.Now.Month + DateTime.Now.Day + DateTime.Now.Year + ".zip";
+                // Month and day are padded to two digits and the year follows; month 3 and day 7
+                // give "_0307" followed by the year.
+                zipFileName = zipFileName + "_" + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00") + DateTime.Now.Year + ".zip";
                 logPath = getLogFileInfo();
                 if (logPath != "")
                 {

@@ -61,7 +61,7 @@ namespace Box.GlobalLibrary.Tests
         {
             Logging.LogInfo("Zipping today's logs");
             string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string name = "Logs_" + DateTime.Now.Month + DateTime.Now.Day + DateTime.Now.Year + ".zip";
+            string name = "Logs_" + DateTime.Now.ToString("MMdd") + DateTime.Now.Year + ".zip";
 
             string message;
             Assert.True(ZippingProcess.processLogToZipFile("Logs", out message));

@@ -23,6 +23,7 @@ namespace Box.GlobalLibrary
                 if (key != null)
                 {
                     string version = key.GetValue("Version") as String;
+                    key.Close();
                     return version == null ? String.Empty : version;
                 }
             }

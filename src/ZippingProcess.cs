@@ -16,12 +16,12 @@ namespace Box.GlobalLibrary
         /// <summary>
         /// Get the logs path from log4net
         /// </summary>
-        private static String getLogFileInfo()
+        private static String getLogPath()
         {
             string logPath = string.Empty;
             try
             {
-                // Get the log path and name and create the file information.
+                // Get the log path from the file appender.
                 log4net.Repository.ILoggerRepository rep = LogManager.GetRepository();
                 log4net.Appender.IAppender[] appenders = rep.GetAppenders();
                 logPath = "";
@@ -79,7 +79,7 @@ namespace Box.GlobalLibrary
                 // Month and day are padded to two digits and the year follows; month 3 and day 7
                 // give "_0307" followed by the year.
                 zipFileName = zipFileName + "_" + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00") + DateTime.Now.Year + ".zip";
-                logPath = getLogFileInfo();
+                logPath = getLogPath();
                 if (logPath != "")
                 {
                     string[] files = System.IO.Directory.GetFiles(logPath);

@@ -60,7 +60,7 @@ namespace Box.GlobalLibrary
         public static bool processLogToZipFile(string zipFileName, out string displayMessage)
         {
             displayMessage = string.Empty;
-            List<string> _newFiles = null;
+            List<string> newFiles = null;
             string logFilename=string.Empty;
             string logPath = string.Empty;
             string configZipFileName = string.Empty;
@@ -68,7 +68,7 @@ namespace Box.GlobalLibrary
             string homepath = string.Empty;
             try
             {
-                _newFiles = new List<string>();
+                newFiles = new List<string>();
                 zipFilePath = ConfigurationSettings.AppSettings["Box_Application_Log_Zip_File_Path"].ToString();
                 configZipFileName = ConfigurationSettings.AppSettings["Box_Application_Log_Zip_File_Name"].ToString();
                 // A non-empty configured name overrides the parameter.
@@ -98,15 +98,15 @@ namespace Box.GlobalLibrary
                                 {
                                     File.Delete(homepath + "\\" + logFilename);
                                 }
-                                FileIOPermission f2 = new FileIOPermission(FileIOPermissionAccess.AllAccess, homepath);
-                                f2.Demand();
+                                FileIOPermission permission = new FileIOPermission(FileIOPermissionAccess.AllAccess, homepath);
+                                permission.Demand();
                                 File.Copy( logPath + "\\"+ logFilename, homepath + "\\" + logFilename);
-                                _newFiles.Add(homepath + "\\" + logFilename);
+                                newFiles.Add(homepath + "\\" + logFilename);
                             }
                         }
                     }
                     // When no file matches, the result is LOGS_NOT_FOUND and false.
-                    if (_newFiles.Count > 0)
+                    if (newFiles.Count > 0)
                     {
                         // An empty configured path falls back to the user's Documents folder.
                         if (zipFilePath == "")
@@ -124,14 +124,14 @@ namespace Box.GlobalLibrary
                             File.Delete(zipFilePath + "\\" + zipFileName);
                         }
                         // Uses the SharpZipLib to zip the specified files.
-                        FileInfo newZipfile = ZipUtils.CreateZipFile(zipFilePath + "\\" + zipFileName, _newFiles, "");
+                        FileInfo newZipfile = ZipUtils.CreateZipFile(zipFilePath + "\\" + zipFileName, newFiles, "");
                         // The copies in Documents exist only to be zipped and are removed
                         // afterwards.
-                        foreach (string filelist in _newFiles)
+                        foreach (string newFile in newFiles)
                         {
-                            if (File.Exists(filelist))
+                            if (File.Exists(newFile))
                             {
-                                File.Delete(filelist);
+                                File.Delete(newFile);
                             }
                         }
                         displayMessage = String.Format(ZippingProcessRuntime.ZIP_SUCCESSFULLY_CREATED, zipFileName, zipFilePath);

@@ -44,7 +44,7 @@ namespace Box.GlobalLibrary
 
         }
         /// <summary>
-        /// Create the log file into a zip file using the Zip Utility which used the sharzip lib.
+        /// Create the log file into a zip file using the Zip Utility which uses SharpZipLib.
         /// </summary>
         public static string processLogToZipFile(string zipFileName)
         {

@@ -124,7 +124,7 @@ namespace Box.GlobalLibrary
                             File.Delete(zipFilePath + "\\" + zipFileName);
                         }
                         // Uses the SharpZipLib to zip the specified files.
-                        FileInfo newZipfile = ZipUtils.CreateZipFile(zipFilePath + "\\" + zipFileName, newFiles, "");
+                        ZipUtils.CreateZipFile(zipFilePath + "\\" + zipFileName, newFiles, "");
                         // The copies in Documents exist only to be zipped and are removed
                         // afterwards.
                         foreach (string newFile in newFiles)

@@ -7,8 +7,8 @@ using Box.GlobalLibrary;
 namespace Box.GlobalLibrary.Example
 {
     /// <summary>
-    /// Plays the calling program's part: runs the library's jobs on a URL and files given on the
-    /// command line and prints one line per result.
+    /// Plays the calling program's part: calls each part of the library on a URL and files given
+    /// on the command line and prints one line per result.
     /// </summary>
     public class Program
     {
